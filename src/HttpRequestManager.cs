@@ -10,6 +10,8 @@ public class HttpRequestManager : MonoBehaviour {
 
 	public GameObject imageObj;
 	public static string appURL = string.Empty;
+	// The game's server; the requests are built from this address.
+	public string serverURL = "https://appserver.example/";
 
 	private string bannerURL = string.Empty;
 	private string os_id = "1";
@@ -25,16 +27,16 @@ public class HttpRequestManager : MonoBehaviour {
 			// The banner is requested only when the canvas is taller than 1080; both scene
 			// branches do the same.
 			if (rt.sizeDelta.y > 1080) {
-				StartCoroutine(HttpGetBannerURL("https://appserver.example/getBannerURL.php?osid=" + os_id + "&aid=" + app_id));	
+				StartCoroutine(HttpGetBannerURL(serverURL + "getBannerURL.php?osid=" + os_id + "&aid=" + app_id));	
 			}
 		} else {
 			if (rt.sizeDelta.y > 1080) {
-				StartCoroutine(HttpGetBannerURL("https://appserver.example/getBannerURL.php?osid=" + os_id + "&aid=" + app_id));	
+				StartCoroutine(HttpGetBannerURL(serverURL + "getBannerURL.php?osid=" + os_id + "&aid=" + app_id));	
 			}
 		}
 		//ツイートURLを取る
 		if (CommonItem.tweetURL == string.Empty) {
-			StartCoroutine (HttpGetTweetURL ("https://appserver.example/getTweetURL.php?osid=" + os_id + "&aid=" + app_id));
+			StartCoroutine (HttpGetTweetURL (serverURL + "getTweetURL.php?osid=" + os_id + "&aid=" + app_id));
 		}
 
 	}

@@ -1,0 +1,28 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Values shared by the scripts and across scenes, and the bounce that opens a window.
+/// </summary>
+public class CommonItem {
+
+	public static Vector3 s;	//画面の縦横(ワールド)
+	public static float catStartPosY;	//猫が出てくる位置
+	public static int nowScore;	//次のシーンへ渡すスコア
+	public static int rankSeniKbn;
+	// HttpRequestManager asks for the links only while this is still empty.
+	public static string tweetURL = string.Empty;
+
+	//ウインドをスケール0から開く
+	public static void openWin(GameObject win){
+		win.SetActive (true);
+		win.transform.localScale = new Vector2 (0, 0);
+
+		Hashtable good = new Hashtable();
+		good.Add ("x", 1);
+		good.Add ("y", 1);
+		good.Add ("time", 0.5f);
+		good.Add ("easeType", iTween.EaseType.easeOutBounce);
+		iTween.ScaleTo(win, good);
+	}
+}
