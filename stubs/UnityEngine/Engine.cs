@@ -165,8 +165,7 @@ namespace UnityEngine {
 			if (pendingScene != null) load();
 		}
 
-		static List<MonoBehaviour> live() => FindObjects<MonoBehaviour>();
-		static List<T> FindObjects<T>() where T : Component => Object.FindObjectsOfType<T>().ToList();
+		static MonoBehaviour[] live() => Object.FindObjectsOfType<MonoBehaviour>();
 
 		static void load() {
 			foreach (GameObject o in objects.Where(o => !o.kept).ToList()) Destroy(o);
@@ -206,7 +205,7 @@ namespace UnityEngine {
 		// A falling body comes to rest on the first box it meets; one at rest for half a second sleeps.
 		static void physics() {
 			float dt = Time.deltaTime;
-			List<Rigidbody2D> bodies = FindObjects<Rigidbody2D>().Where(r => r.GetComponent<SpriteRenderer>() != null).ToList();
+			List<Rigidbody2D> bodies = Object.FindObjectsOfType<Rigidbody2D>().Where(r => r.GetComponent<SpriteRenderer>() != null).ToList();
 			foreach (Rigidbody2D rb in bodies) {
 				if (rb.isKinematic || !rb.simulated || rb.sleeping) continue;
 				if (rb.resting) {
