@@ -232,7 +232,7 @@ public class GameController : MonoBehaviour {
 			}
 
 			//UI ボタンを押した時だけ未検知
-			if (EventSystem.current.IsPointerOverGameObject (Input.GetTouch (0).fingerId)) {
+			if (Input.touchCount > 0 && EventSystem.current.IsPointerOverGameObject (Input.GetTouch (0).fingerId)) {
 				return;
 			}
 
@@ -286,7 +286,8 @@ public class GameController : MonoBehaviour {
 	}
 
 	public void releaseRotaBtn(int lrKbn){	//0左　1右
-		if (catOperationFlg) {
+		// A turn still going when the cat was dropped stops too.
+		if (catOperationFlg || rotaFlg) {
 			rotaFlg = false;
 			if (lrKbn == 0) {
 				rotaBtnL.sprite = rotaBtnOffL;

@@ -33,6 +33,7 @@ public class SetScale : MonoBehaviour {
 		transform.localScale = new Vector2 (xScale, xScale);
 		back2Obj.transform.localScale = new Vector2 (xScale, xScale);
 		baseUnderObj.transform.localScale = new Vector2 (xScale, xScale);
+		baseUnder2Obj.transform.localScale = new Vector2 (xScale, xScale);
 		baseObj.transform.localScale = new Vector2 (xScale, xScale);
 
 		Vector3 backpos = transform.position;
@@ -55,8 +56,8 @@ public class SetScale : MonoBehaviour {
 		// on every other screen down stays 0.
 		if( (Screen.width == 1125 && Screen.height==2436) || (Screen.width == 2436 && Screen.height==1125)){
 			// Changes the safe-area pixel offset into world units by scaling with the world height
-			// over 2436 pixels.
-			down = area.position.y *CommonItem.s.y / 2436;
+			// over the screen height in pixels.
+			down = area.position.y *CommonItem.s.y / Screen.height;
 		}
 		//シャンパンドンペリ下の緑の帯のサイズを調べて
 		float baseUnderHeight = baseUnderObj.GetComponent<SpriteRenderer>().sprite.bounds.size.y * xScale;

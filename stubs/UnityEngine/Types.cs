@@ -78,8 +78,8 @@ namespace UnityEngine {
 		internal static Touch? touch;
 		internal static bool overUI;
 		public static int touchCount => touch == null ? 0 : 1;
-		// With no finger down, an empty touch rather than an error.
-		public static Touch GetTouch(int index) => touch ?? new Touch();
+		// As in Unity, asking for a finger that is not down is an error.
+		public static Touch GetTouch(int index) => touch ?? throw new ArgumentException("Index out of bounds.");
 	}
 
 	// Orthographic: the view is orthographicSize high on each side of the camera.

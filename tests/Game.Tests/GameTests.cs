@@ -61,6 +61,8 @@ public class GameTests {
 		// The strip is 0.75 high at the bottom and the base, 0.75 high, sits 0.075 into it.
 		Assert.Equal(-5 + 0.75f + 0.375f - 0.075f, GameObject.Find("base").transform.position.y, 4);
 		Assert.Equal(2.25f, CommonItem.catStartPosY, 4);
+		SpriteRenderer strip2 = GameObject.Find("baseUnder2").GetComponent<SpriteRenderer>();
+		Assert.Equal(-5f, strip2.transform.position.y - strip2.bounds.size.y / 2, 4);	// the green strip, scaled too, on the bottom edge
 
 		foreach ((int w, int h, float down) in new[] { (1125, 2436, 102 * 10f / 2436), (1242, 2688, 0f) }) {
 			Scenes.Start("Game");
@@ -114,7 +116,13 @@ public class GameTests {
 		game = round();
 		Transform cat = cats()[0].transform;
 		game.startRotaTap(0);
+		// No finger on the screen while the button turns the cat: nothing reads one, nothing fails.
+		TextWriter console = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
 		play("wait 1");
+		Console.SetOut(console);
+		Assert.Equal("", log.ToString());
 		Assert.Same(game.rotaBtnOnL, game.rotaBtnL.sprite);
 		Assert.Equal(90f, cat.eulerAngles.z, 0);
 		game.releaseRotaBtn(0);
@@ -122,6 +130,15 @@ public class GameTests {
 		play("wait 0.5", "turn right 1");
 		Assert.Equal(0f, cat.eulerAngles.z, 0);
 		Assert.Same(game.rotaBtnOffR, game.rotaBtnR.sprite);
+
+		// Letting go of the button after the cat was dropped still stops the turn.
+		game.startRotaTap(1);
+		drop();
+		game.releaseRotaBtn(1);
+		Assert.Same(game.rotaBtnOffR, game.rotaBtnR.sprite);
+		Assert.True(waitFor(() => GameController.catOperationFlg));
+		play("wait 0.5");
+		Assert.Equal(0f, cats().Last().transform.eulerAngles.z, 0);
 	}
 
 	[Fact]
