@@ -18,11 +18,11 @@ public class CommonItem {
 		win.SetActive (true);
 		win.transform.localScale = new Vector2 (0, 0);
 
-		Hashtable good = new Hashtable();
-		good.Add ("x", 1);
-		good.Add ("y", 1);
-		good.Add ("time", 0.5f);
-		good.Add ("easeType", iTween.EaseType.easeOutBounce);
-		iTween.ScaleTo(win, good);
+		Hashtable args = new Hashtable();
+		args.Add ("x", 1);
+		args.Add ("y", 1);
+		args.Add ("time", 0.5f);
+		args.Add ("easeType", iTween.EaseType.easeOutBounce);
+		iTween.ScaleTo(win, args);
 	}
 }

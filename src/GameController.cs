@@ -128,15 +128,15 @@ public class GameController : MonoBehaviour {
 			//バナーを出して終了
 			Invoke("endSEPlay",0.5f);
 
-			Hashtable good = new Hashtable();
-			good.Add ("x", 0);
-			good.Add ("y", 0);
-			good.Add ("time", 2f);
-			good.Add ("easeType", iTween.EaseType.easeOutBounce);
-			good.Add ("oncomplete", "afterEnd"); 
-			good.Add ("oncompletetarget", gameObject);
-			good.Add ("isLocal", true);
-			iTween.MoveTo(end, good);
+			Hashtable args = new Hashtable();
+			args.Add ("x", 0);
+			args.Add ("y", 0);
+			args.Add ("time", 2f);
+			args.Add ("easeType", iTween.EaseType.easeOutBounce);
+			args.Add ("oncomplete", "afterEnd"); 
+			args.Add ("oncompletetarget", gameObject);
+			args.Add ("isLocal", true);
+			iTween.MoveTo(end, args);
 
 			return;
 		}
@@ -150,14 +150,14 @@ public class GameController : MonoBehaviour {
 					// start another close tween.
 					noTapFlg = true;
 					
-					Hashtable good = new Hashtable ();
-					good.Add ("x", 0);
-					good.Add ("y", 0);
-					good.Add ("time", 0.3f);
-					good.Add ("easeType", iTween.EaseType.easeInBack);
-					good.Add ("oncomplete", "afterGo"); 
-					good.Add ("oncompletetarget", gameObject);
-					iTween.ScaleTo (setumei, good);
+					Hashtable args = new Hashtable ();
+					args.Add ("x", 0);
+					args.Add ("y", 0);
+					args.Add ("time", 0.3f);
+					args.Add ("easeType", iTween.EaseType.easeInBack);
+					args.Add ("oncomplete", "afterGo"); 
+					args.Add ("oncompletetarget", gameObject);
+					iTween.ScaleTo (setumei, args);
 
 				return;
 			}
@@ -336,14 +336,14 @@ public class GameController : MonoBehaviour {
 		// Spawns above the current camera height, since the camera rises as the stack grows.
 		nowCat = Instantiate(catPrefab[kind], new Vector3(0, mCamera.transform.position.y + CommonItem.catStartPosY, 0), Quaternion.identity);
 
-		Hashtable good = new Hashtable ();
-		good.Add ("x", SetScale.xScale);
-		good.Add ("y", SetScale.xScale);
-		good.Add ("time", 0.5f);
-		good.Add ("easeType", iTween.EaseType.easeOutBounce);
-		good.Add ("oncomplete", "makeCatAfter"); 
-		good.Add ("oncompletetarget", gameObject);
-		iTween.ScaleTo (nowCat, good);
+		Hashtable args = new Hashtable ();
+		args.Add ("x", SetScale.xScale);
+		args.Add ("y", SetScale.xScale);
+		args.Add ("time", 0.5f);
+		args.Add ("easeType", iTween.EaseType.easeOutBounce);
+		args.Add ("oncomplete", "makeCatAfter"); 
+		args.Add ("oncompletetarget", gameObject);
+		iTween.ScaleTo (nowCat, args);
 
 		nowCatScript = nowCat.GetComponent<Player>();
 
@@ -472,14 +472,14 @@ public class GameController : MonoBehaviour {
 		stopWin.GetComponent<Transform> ().localScale = new Vector2 (0, 0);
 
 		//ストップ用のウインドを出す
-		Hashtable good = new Hashtable();
-		good.Add ("x", 1);
-		good.Add ("y", 1);
-		good.Add ("time", 0.5f);
-		good.Add ("easeType", iTween.EaseType.easeOutBounce);
-		good.Add ("oncomplete", "afterOpenStopWin"); 
-		good.Add ("oncompletetarget", gameObject);
-		iTween.ScaleTo(stopWin, good);
+		Hashtable args = new Hashtable();
+		args.Add ("x", 1);
+		args.Add ("y", 1);
+		args.Add ("time", 0.5f);
+		args.Add ("easeType", iTween.EaseType.easeOutBounce);
+		args.Add ("oncomplete", "afterOpenStopWin"); 
+		args.Add ("oncompletetarget", gameObject);
+		iTween.ScaleTo(stopWin, args);
 	}
 
 	private void afterOpenStopWin(){
@@ -511,14 +511,14 @@ public class GameController : MonoBehaviour {
 
 		SoundManager.Instance.PlaySE(0);
 		//ウインドを閉じてまた動き出す。
-		Hashtable good = new Hashtable();
-		good.Add ("x", 0);
-		good.Add ("y", 0);
-		good.Add ("time", 0.3f);
-		good.Add ("easeType", iTween.EaseType.easeInBack);
-		good.Add ("oncomplete", "afterCloseStopWin"); 
-		good.Add ("oncompletetarget", gameObject);
-		iTween.ScaleTo(stopWin, good);
+		Hashtable args = new Hashtable();
+		args.Add ("x", 0);
+		args.Add ("y", 0);
+		args.Add ("time", 0.3f);
+		args.Add ("easeType", iTween.EaseType.easeInBack);
+		args.Add ("oncomplete", "afterCloseStopWin"); 
+		args.Add ("oncompletetarget", gameObject);
+		iTween.ScaleTo(stopWin, args);
 		titleBtn.SetActive (false);
 		returnBtn.SetActive (false);
 	}

@@ -61,13 +61,13 @@ public class Player : MonoBehaviour {
 			Vector3 movecam = cameraObj.transform.position;
 			//猫が上の方に積み上がるとカメラを上げる
 			if (transform.position.y > movecam.y + 1 * SetScale.xScale) {
-				Hashtable good = new Hashtable ();
-				good.Add ("y", movecam.y + SetScale.xScale * 1.3f);
-				good.Add ("time", 0.5f);
-				good.Add ("easeType", iTween.EaseType.linear);
-				good.Add ("oncomplete", "nextCat"); 
-				good.Add ("oncompletetarget", gameObject);
-				iTween.MoveTo (cameraObj, good);
+				Hashtable args = new Hashtable ();
+				args.Add ("y", movecam.y + SetScale.xScale * 1.3f);
+				args.Add ("time", 0.5f);
+				args.Add ("easeType", iTween.EaseType.linear);
+				args.Add ("oncomplete", "nextCat"); 
+				args.Add ("oncompletetarget", gameObject);
+				iTween.MoveTo (cameraObj, args);
 			} else {
 				nextCat ();
 			}
