@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class CommonItem {
 
-	public static Vector3 s;	//画面の縦横(ワールド)
+	public static Vector3 screenSize;	//画面の縦横(ワールド)
 	public static float catStartPosY;	//猫が出てくる位置
 	public static int nowScore;	//次のシーンへ渡すスコア
 	public static int rankSeniKbn;

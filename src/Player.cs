@@ -25,8 +25,8 @@ public class Player : MonoBehaviour {
 		dropSEFlg = true;
 
 		//猫の可動域
-		leftMaxPosX = -CommonItem.s.x / 2 + GetComponent<SpriteRenderer>().sprite.bounds.size.x * SetScale.xScale /2;
-		rightMaxPosX = CommonItem.s.x / 2 - GetComponent<SpriteRenderer>().sprite.bounds.size.x * SetScale.xScale / 2;
+		leftMaxPosX = -CommonItem.screenSize.x / 2 + GetComponent<SpriteRenderer>().sprite.bounds.size.x * SetScale.xScale /2;
+		rightMaxPosX = CommonItem.screenSize.x / 2 - GetComponent<SpriteRenderer>().sprite.bounds.size.x * SetScale.xScale / 2;
 
 		rb = GetComponent<Rigidbody2D> ();
 

@@ -23,11 +23,11 @@ public class SetScale : MonoBehaviour {
 		float mWidth = mheight / Screen.height * Screen.width;
 
 		//縦横いっぱい
-		CommonItem.s = new Vector3 (mWidth, mheight, 0);
+		CommonItem.screenSize = new Vector3 (mWidth, mheight, 0);
 
 		float width = spriteRenderer.sprite.bounds.size.x;
 		float height = spriteRenderer.sprite.bounds.size.y;
-		xScale = CommonItem.s.x / width;
+		xScale = CommonItem.screenSize.x / width;
 
 		//画面幅に合わせたスケール
 		transform.localScale = new Vector2 (xScale, xScale);
@@ -38,7 +38,7 @@ public class SetScale : MonoBehaviour {
 
 		Vector3 backpos = transform.position;
 		// Lines the background's bottom edge up with the bottom of the screen.
-		backpos.y = ((height * xScale) - CommonItem.s.y) / 2;
+		backpos.y = ((height * xScale) - CommonItem.screenSize.y) / 2;
 		transform.position = backpos;
 
 		//単色背景を上にずらす
@@ -57,13 +57,13 @@ public class SetScale : MonoBehaviour {
 		if( (Screen.width == 1125 && Screen.height==2436) || (Screen.width == 2436 && Screen.height==1125)){
 			// Changes the safe-area pixel offset into world units by scaling with the world height
 			// over the screen height in pixels.
-			down = area.position.y *CommonItem.s.y / Screen.height;
+			down = area.position.y *CommonItem.screenSize.y / Screen.height;
 		}
 		//シャンパンドンペリ下の緑の帯のサイズを調べて
 		float baseUnderHeight = baseUnderObj.GetComponent<SpriteRenderer>().sprite.bounds.size.y * xScale;
 		//Baseの位置補正
 		Vector3 baseUnderpos = baseUnderObj.transform.position;
-		baseUnderpos.y = - CommonItem.s.y / 2 + baseUnderHeight / 2 + down;
+		baseUnderpos.y = - CommonItem.screenSize.y / 2 + baseUnderHeight / 2 + down;
 		baseUnderObj.transform.position = baseUnderpos;
 
 
@@ -72,13 +72,13 @@ public class SetScale : MonoBehaviour {
 		Vector3 basepos = baseObj.transform.position;
 		// Sits on top of the lower strip, pulled down 0.1 scaled units so that no gap shows
 		// between them.
-		basepos.y = - CommonItem.s.y / 2 + baseUnderHeight + baseHeight / 2 + down - 0.1f * xScale;
+		basepos.y = - CommonItem.screenSize.y / 2 + baseUnderHeight + baseHeight / 2 + down - 0.1f * xScale;
 		baseObj.transform.position = basepos;
 
 		//緑色の帯の位置の決定
 		float baseUnder2Height = baseUnder2Obj.GetComponent<SpriteRenderer>().sprite.bounds.size.y * xScale;
 		Vector3 baseUnder2pos = baseUnder2Obj.transform.position;
-		baseUnder2pos.y = - CommonItem.s.y / 2 + baseUnder2Height /2;
+		baseUnder2pos.y = - CommonItem.screenSize.y / 2 + baseUnder2Height /2;
 		baseUnder2Obj.transform.position = baseUnder2pos;
 
 		//猫が出てくる位置

@@ -56,8 +56,8 @@ public class GameTests {
 		Scenes.Start("Game");
 		Engine.Frame();
 		Assert.Equal(0.75f, SetScale.xScale, 4);	// 5.625 wide on screen, 7.5 wide background
-		Assert.Equal(5.625f, CommonItem.s.x, 4);
-		Assert.Equal(10f, CommonItem.s.y, 4);
+		Assert.Equal(5.625f, CommonItem.screenSize.x, 4);
+		Assert.Equal(10f, CommonItem.screenSize.y, 4);
 		// The strip is 0.75 high at the bottom and the base, 0.75 high, sits 0.075 into it.
 		Assert.Equal(-5 + 0.75f + 0.375f - 0.075f, GameObject.Find("base").transform.position.y, 4);
 		Assert.Equal(2.25f, CommonItem.catStartPosY, 4);
@@ -96,7 +96,7 @@ public class GameTests {
 		GameController game = round();
 		Player cat = cats()[0];
 		play("touch 540 1000", "move 5000 1000");
-		Assert.Equal(CommonItem.s.x / 2 - cat.GetComponent<SpriteRenderer>().bounds.size.x / 2, cat.transform.position.x, 4);
+		Assert.Equal(CommonItem.screenSize.x / 2 - cat.GetComponent<SpriteRenderer>().bounds.size.x / 2, cat.transform.position.x, 4);
 		play("move 540 1000", "up");
 		Assert.False(GameController.catOperationFlg);
 		Assert.True(waitFor(() => cats().Length == 2));
